@@ -105,7 +105,7 @@ namespace AxMSCommLib
 			FileStream stream = (FileStream)state;
 			PollFd[] fds = new PollFd[1];
 			fds[0].fd = stream.SafeFileHandle.DangerousGetHandle().ToInt32();
-			fds[0].events = 1;
+			fds[0].events = 1; // POLLIN
 			byte[] data = new byte[256];
 			try
 			{
