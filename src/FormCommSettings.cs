@@ -43,13 +43,13 @@ namespace Spc
 			this.cboComPort.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.cboComPort.Location = new System.Drawing.Point(110, 20);
 			this.cboComPort.Name = "cboComPort";
-			this.cboComPort.Size = new System.Drawing.Size(130, 21);
+			this.cboComPort.Size = new System.Drawing.Size(170, 21);
 			this.cboComPort.TabIndex = 1;
 			// 
 			// btn_ok
 			// 
 			this.btn_ok.DialogResult = System.Windows.Forms.DialogResult.OK;
-			this.btn_ok.Location = new System.Drawing.Point(84, 60);
+			this.btn_ok.Location = new System.Drawing.Point(124, 60);
 			this.btn_ok.Name = "btn_ok";
 			this.btn_ok.Size = new System.Drawing.Size(75, 23);
 			this.btn_ok.TabIndex = 2;
@@ -59,7 +59,7 @@ namespace Spc
 			// btn_cancel
 			// 
 			this.btn_cancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-			this.btn_cancel.Location = new System.Drawing.Point(165, 60);
+			this.btn_cancel.Location = new System.Drawing.Point(205, 60);
 			this.btn_cancel.Name = "btn_cancel";
 			this.btn_cancel.Size = new System.Drawing.Size(75, 23);
 			this.btn_cancel.TabIndex = 3;
@@ -69,7 +69,7 @@ namespace Spc
 			// 
 			this.AcceptButton = this.btn_ok;
 			this.CancelButton = this.btn_cancel;
-			this.ClientSize = new System.Drawing.Size(260, 100);
+			this.ClientSize = new System.Drawing.Size(300, 100);
 			this.Controls.Add(this.lblComPort);
 			this.Controls.Add(this.cboComPort);
 			this.Controls.Add(this.btn_ok);
