@@ -162,8 +162,8 @@ namespace Spc
 			com.InputLen = 0;
 			com.NullDiscard = false;
 
-			// This runs on every connect, so each reconnect adds another OnComm handler and one
-			// receive is handled once per handler.
+			// This runs on every connect, so the handler is removed first to keep it to one.
+			com.OnComm -= new System.EventHandler(this.OnComm);
 			com.OnComm += new System.EventHandler(this.OnComm);
 
 
@@ -645,10 +645,9 @@ namespace Spc
 
 			int posDecPoint;
 
-			// Accepts only a sign followed by six characters: seven characters means the separator
-			// sits at index 4, as in "+123.45", and eight means it sits at index 3, as in
-			// "-12.3456". The character at that index is never checked, so any symbol is accepted
-			// there. Every other character after the sign must be a digit.
+			// Accepts only a sign followed by six characters: seven characters means the decimal
+			// point sits at index 4, as in "+123.45", and eight means it sits at index 3, as in
+			// "-12.3456". Every other character after the sign must be a digit.
 			if (len == 7) posDecPoint = 4;
 			else
 				if (len == 8) posDecPoint = 3;
@@ -656,6 +655,9 @@ namespace Spc
 					return false; 
 
 			if (strData[0] != '-' && strData[0] != '+') 
+				return false;
+
+			if (strData[posDecPoint] != '.')
 				return false;
 
 			for (int i = 1; i < len; i++)
@@ -689,7 +691,7 @@ namespace Spc
 				
 				return;
 			}
-			arrData.Add(Convert.ToDouble(strData));
+			arrData.Add(Convert.ToDouble(strData, System.Globalization.CultureInfo.InvariantCulture));
 
 			// The sample number is taken from the list count, so it only matches arrData while
 			// both are cleared together, as btn_clear_Click does.

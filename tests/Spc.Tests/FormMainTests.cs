@@ -3,6 +3,7 @@ using System.Collections;
 using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Printing;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Text;
@@ -222,12 +223,29 @@ namespace Spc.Tests
 			Assert.Equal(new string[] { "Invalid Data: +1.2" }, (string[])m_messages.ToArray(typeof(string)));
 			Assert.Equal(new string[] { "3", "2.000", "1.000", "1.000", "3.000", "0.000", "4.000", "-1.000", "5.000" }, Results(form));
 
+			// A reconnect keeps one OnComm handler, and a reading's point is read as the decimal
+			// point whatever the culture.
+			Click(form, "btn_disconnect");
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				Click(form, "btn_connect");
+				Send("+004.50\r");
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
+			Assert.Single(((Delegate)Field(Field(form, "com"), "OnComm")).GetInvocationList());
+			Assert.Equal(4.5, (double)((ArrayList)Field(form, "arrData"))[3]);
+
 			Click(form, "btn_disconnect");
 			Assert.True(Enabled(form, "btn_connect"));
 			Assert.True(Enabled(form, "setupToolStripMenuItem"));
 			Assert.False(Enabled(form, "btn_disconnect"));
-			Send("+004.00\r");
-			Assert.Equal(3, list.Items.Count);
+			Send("+005.00\r");
+			Assert.Equal(4, list.Items.Count);
 		}
 
 		[Fact]
