@@ -146,7 +146,7 @@ namespace Spc
 				m_bFirst = false;
 			}
 
-			com.RThreshold = (short)1;
+			com.RThreshold = 1;
 
 
 			//Set parameters
