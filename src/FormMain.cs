@@ -135,9 +135,8 @@ namespace Spc
 				// is cleared and the open below is still attempted.
 				com.CommPort = (short)m_nComPort;
 			}
-			catch (Exception e)
+			catch (Exception)
 			{
-				string s = e.Message;
 				MessageBox.Show(
 					"To enable connection, make sure that power is on and the serial cable is connected.",
 					this.Text,
@@ -172,9 +171,8 @@ namespace Spc
 			{
 				com.PortOpen = true;
 			}
-			catch (Exception e)
+			catch (Exception)
 			{
-				string s = e.Message;
 				MessageBox.Show(
 					"To enable connection, make sure that power is on and the serial cable is connected.",
 					this.Text,
@@ -204,12 +202,10 @@ namespace Spc
 			{
 				try
 				{
-					string strInput = (string)com.Input;
-					ProcessResponseText(strInput);
+					ProcessResponseText((string)com.Input);
 				}
-				catch (Exception ex)
+				catch (Exception)
 				{
-					string s = ex.Message;
 				}
 				m_bFirst = false;
 				CalculateData();
