@@ -86,7 +86,7 @@ namespace Spc
 			//
 			config = IsolatedStorage.ConfigurationManager.GetConfigurationManager(Application.ProductName);
 			// The COM port defaults to 1 when none has been saved. It is written back in
-			// Form1_FormClosing.
+			// FormMain_FormClosing.
 			m_nComPort = config.ReadInteger("ComPort", 1);
 
 			arrData = new ArrayList();
@@ -619,8 +619,8 @@ namespace Spc
 			this.Name = "FormMain";
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
 			this.Text = "Statistical Process Control";
-			this.Load += new System.EventHandler(this.Form1_Load);
-			this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.Form1_FormClosing);
+			this.Load += new System.EventHandler(this.FormMain_Load);
+			this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.FormMain_FormClosing);
 			this.menuMain.ResumeLayout(false);
 			this.menuMain.PerformLayout();
 			((System.ComponentModel.ISupportInitialize)(this.com)).EndInit();
@@ -806,12 +806,12 @@ namespace Spc
 			form.ShowDialog();
 		}
 
-		private void Form1_Load(object sender, System.EventArgs e)
+		private void FormMain_Load(object sender, System.EventArgs e)
 		{
 
 		}
 
-		private void Form1_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
+		private void FormMain_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
 		{
 			// The port is saved before closing, even if it was never changed.
 			config.Write("ComPort", m_nComPort.ToString());
