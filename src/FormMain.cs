@@ -880,17 +880,17 @@ namespace Spc
 
 			// The CSV format is filled with bytes in the system default ANSI code page. The same
 			// stream is registered under both format names.
-			byte[] _Data= System.Text.Encoding.Default.GetBytes(s);
-			System.IO.MemoryStream streamData = new System.IO.MemoryStream(_Data);
+			byte[] data = System.Text.Encoding.Default.GetBytes(s);
+			System.IO.MemoryStream streamData = new System.IO.MemoryStream(data);
 
 			// declare the Data Object and its internals with appropriate Type
-			DataObject iClipboardData;
-			iClipboardData = new DataObject();
-			iClipboardData.SetData("CSV", streamData);
-			iClipboardData.SetData("Csv", streamData);
+			DataObject clipboardData;
+			clipboardData = new DataObject();
+			clipboardData.SetData("CSV", streamData);
+			clipboardData.SetData("Csv", streamData);
 
 			// Load Data on the clipboard
-			Clipboard.SetDataObject(iClipboardData, true);
+			Clipboard.SetDataObject(clipboardData, true);
 		}
 
 		private void copyToClipboardTextToolStripMenuItem_Click(object sender, EventArgs e)
